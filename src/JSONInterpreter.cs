@@ -149,12 +149,12 @@ public class JSONInterpreter : MonoBehaviour {
 		else
 		{tokenCount = temp["TokenCount"].AsInt;
 		}
-		if (string.IsNullOrEmpty(temp["isOnline"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["IsOnline"].Value.ToString()))
 		{
 			IsOnline = false;
 		}
 		else
-		{IsOnline = temp["isOnline"].AsBool;
+		{IsOnline = temp["IsOnline"].AsBool;
 		}
 		
 		if (string.IsNullOrEmpty(temp["GameState"].Value.ToString()))
@@ -186,7 +186,7 @@ public class JSONInterpreter : MonoBehaviour {
 
 			tempPlayerData.hasLeft = playerDataDecoded1["HasLeft"].AsBool;
 
-			tempPlayerData.isWon = playerDataDecoded1["IsWin"].AsBool;
+			tempPlayerData.isWon = playerDataDecoded1["IsWon"].AsBool;
 			tempPlayerData.name = playerDataDecoded1["Name"].Value.ToString();
 			tempPlayerData.isComputerPlayer = playerDataDecoded1["IsComputerPlayer"].AsBool;
 			tempPlayerData.rank = playerDataDecoded1["Rank"].AsInt;
@@ -207,8 +207,8 @@ public class JSONInterpreter : MonoBehaviour {
 
 
 				var  myStruct =new StructStruct();
-				myStruct.IsDead = tokenPropertyDecoded["IsDead"].AsBool;
-				myStruct.IsWon= tokenPropertyDecoded["IsWon"].AsBool;
+				myStruct.IsDead = tokenPropertyDecoded["Isdead"].AsBool;
+				myStruct.IsWon= tokenPropertyDecoded["IsWin"].AsBool;
 				myStruct.GlobalPos = tokenPropertyDecoded["GlobalPos"].AsInt;
 				myStruct.Pos = tokenPropertyDecoded["Pos"].AsInt;
 				myStruct.id = tokenPropertyDecoded["Id"].AsInt;
