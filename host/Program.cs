@@ -36,7 +36,7 @@ public static class Program
         double last = 0;
         while (!Engine.quitRequested)
         {
-            while (typed.TryDequeue(out string line))
+            while (!Engine.quitRequested && typed.TryDequeue(out string line))
                 Commands.Execute(line);
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)(now - last));

@@ -26,7 +26,6 @@ namespace Dpoch.SocketIO
     {
         readonly Client client;
         Task sending = Task.CompletedTask;
-        bool opened;
 
         public event Action OnOpen;
         public event Action OnConnectFailed;
@@ -42,7 +41,7 @@ namespace Dpoch.SocketIO
                 Reconnection = false,
                 ConnectionTimeout = TimeSpan.FromMilliseconds(connectTimeoutMs),
             });
-            client.OnConnected += (sender, e) => { opened = true; Engine.Post(() => OnOpen?.Invoke()); };
+            client.OnConnected += (sender, e) => Engine.Post(() => OnOpen?.Invoke());
             client.OnDisconnected += (sender, reason) => Engine.Post(() => OnClose?.Invoke());
             client.OnError += (sender, message) => Engine.Post(() => OnError?.Invoke(new SocketIOException(message)));
         }
@@ -63,9 +62,8 @@ namespace Dpoch.SocketIO
                 }
                 catch (Exception)
                 {
-                }
-                if (!opened)
                     Engine.Post(() => OnConnectFailed?.Invoke());
+                }
             });
 
         public void Close() => sending = sending.ContinueWith(_ => client.DisconnectAsync()).Unwrap();

@@ -56,13 +56,22 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            while (mainThread.TryDequeue(out Action action))
-                action();
             AwakePending();
             foreach (MonoBehaviour behaviour in Running().Where(b => !b.started).ToList())
             {
                 behaviour.started = true;
                 Call(behaviour, "Start");
+            }
+            while (mainThread.TryDequeue(out Action action))
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             foreach (MonoBehaviour behaviour in Running().Where(b => b.started).ToList())
                 Call(behaviour, "Update");
