@@ -40,11 +40,16 @@ namespace Firebase.RemoteConfig
             if (Application.internetReachability == NetworkReachability.NotReachable)
                 return Task.FromException(new IOException("no network"));
             string port = Environment.GetEnvironmentVariable("LUDO_SERVER_PORT") is string set && set != "" ? set : "3000";
-            return Task.Run(() =>
+            try
             {
                 string text = File.ReadAllText(FilePath).Replace("{LUDO_SERVER_PORT}", port);
                 active = JsonConvert.DeserializeObject<Dictionary<string, string>>(text);
-            });
+                return Task.CompletedTask;
+            }
+            catch (IOException e)
+            {
+                return Task.FromException(e);
+            }
         }
 
         public ConfigValue GetValue(string key) =>
