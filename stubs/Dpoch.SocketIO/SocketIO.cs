@@ -16,10 +16,9 @@ namespace Dpoch.SocketIO
 
     public class SocketIOEvent
     {
-        public string Name { get; }
         /// <summary>The event's arguments.</summary>
         public JArray Data { get; }
-        public SocketIOEvent(string name, JArray data) { Name = name; Data = data; }
+        public SocketIOEvent(JArray data) { Data = data; }
     }
 
     public class SocketIO
@@ -50,7 +49,7 @@ namespace Dpoch.SocketIO
             client.On(name, response =>
             {
                 JArray data = JArray.Parse(response.ToString());
-                Engine.Post(() => handler(new SocketIOEvent(name, data)));
+                Engine.Post(() => handler(new SocketIOEvent(data)));
             });
 
         public void Connect() =>

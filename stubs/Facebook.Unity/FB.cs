@@ -11,10 +11,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod { GET }
 
-    public interface ILoginResult
-    {
-        string Error { get; }
-    }
+    public interface ILoginResult { }
 
     public interface IGraphResult
     {

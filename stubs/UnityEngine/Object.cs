@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) => Engine.Keep(target);
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-
         public static Object FindObjectOfType(System.Type type) =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components)
                 .FirstOrDefault(c => type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled));
@@ -107,7 +105,6 @@ namespace UnityEngine
         public Vector3 localScale = new Vector3(1, 1, 1);
         readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)

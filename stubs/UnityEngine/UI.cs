@@ -25,9 +25,8 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool isPlaying { get; private set; }
-        public int oneShotsPlayed { get; private set; }
         public void Play() => isPlaying = true;
-        public void PlayOneShot(AudioClip oneShot) => oneShotsPlayed++;
+        public void PlayOneShot(AudioClip oneShot) { }
     }
 }
 
