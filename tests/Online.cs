@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Newtonsoft.Json;
 
 /// <summary>The game server stand-in, started by a test on a free port of this machine.</summary>
@@ -53,6 +54,7 @@ public sealed class Device : IDisposable
         client = new SocketIOClient.SocketIO("http://127.0.0.1:" + server.port);
         client.OnAny((name, response) => received.Enqueue((name, response.ToString())));
         client.ConnectAsync().Wait();
+        SpinWait.SpinUntil(() => client.Connected, 10000);
     }
 
     public void Emit(string name, object message) => client.EmitAsync(name, JsonConvert.SerializeObject(message)).Wait();

@@ -154,7 +154,7 @@ public class OnlineTests
 
             bob.Emit("leave", new { key = GameManager.rommName, PlayerID = "2" });
             play.Until(() => MainMenu.isGameOverPopupOpen);
-            Assert.Equal("1. Alice (You)\nLeft. phone-b", BoardController.instance.ranksText.text.Replace("Alice\n", "Alice (You)\n"));
+            Assert.Equal("1. Alice\nLeft. phone-b", BoardController.instance.ranksText.text);
         }
     }
 

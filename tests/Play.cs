@@ -51,15 +51,16 @@ public sealed class Play : IDisposable
             Engine.Step(0.05f);
     }
 
-    /// <summary>Runs frames, giving sockets real time, until the condition holds.</summary>
-    public void Until(Func<bool> condition, float realSeconds = 15)
+    /// <summary>Runs frames in real time, as the host does, until the condition holds.</summary>
+    public void Until(Func<bool> condition, float realSeconds = 20)
     {
-        DateTime end = DateTime.Now.AddSeconds(realSeconds);
+        DateTime start = DateTime.Now, last = start;
         while (!condition())
         {
-            Assert.True(DateTime.Now < end, "timed out; output:\n" + Output);
-            Engine.Step(0.05f);
-            Thread.Sleep(5);
+            Assert.True(DateTime.Now < start.AddSeconds(realSeconds), "timed out; output:\n" + Output);
+            Thread.Sleep(10);
+            Engine.Step((float)(DateTime.Now - last).TotalSeconds);
+            last = DateTime.Now;
         }
     }
 
