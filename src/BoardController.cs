@@ -148,7 +148,7 @@ public class BoardController : MonoBehaviour
     }
 
     /// <summary>The start squares, and the squares 8 after them.</summary>
-    public static bool IsSafe(int square)
+    static bool IsSafe(int square)
     {
         return (square - 1) % 13 == 0 || (square - 1) % 13 == 8;
     }

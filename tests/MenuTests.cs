@@ -61,7 +61,7 @@ public class MenuTests
         Assert.Contains("[open url] market://details?id=", play.Output);
         Assert.Equal(1, PlayerPrefs.GetInt("RateUsDone"));
         play.Do("call MainMenu CloseRateUs", "call MainMenu OnShare");
-        Assert.Contains("[share] LUDO MINI:", play.Output);
+        Assert.Contains("download and play now!", play.Output);
         Assert.True(menu.mainScreen.activeSelf && !menu.rateUsPanel.activeSelf);
         play.Do("call MainMenu OpenExitPopup", "call MainMenu ExitApp");
         Assert.Contains("[quit]", play.Output);

@@ -61,7 +61,7 @@ public sealed class Device : IDisposable
 
     /// <summary>The handshake that MultiplayerHandler sends from the menu.</summary>
     public void Seat(int players, int tokens, string isPrivate = "0", string isCreator = "1", string room = "") =>
-        Emit("did", new { did = id, totalPlayer = players.ToString(), tokenCount = tokens.ToString(), name = id, IsFB = "0", ProfileLink = "", readyToStartNew = "1", isPrivate, isCreator, roomJoineName = room });
+        Emit("did", new { did = id, totalPlayer = players.ToString(), tokenCount = tokens.ToString(), name = id, IsFB = "1", ProfileLink = "/" + id + "/picture", readyToStartNew = "1", isPrivate, isCreator, roomJoineName = room });
 
     public bool Got(string name, string part = "") => received.Any(e => e.name == name && e.data.Contains(part));
 

@@ -59,6 +59,7 @@ public class OnlineTests
         using Device bob = new Device(server, "phone-b"), cid = new Device(server, "phone-c");
         bob.Seat(3, 2);
         play.Until(() => MainMenu.instance.listOfProfilesOnWaiting[2].transform.parent.GetChild(1).GetComponent<Text>().text == "phone-b");
+        Assert.Equal("/phone-b/picture", MainMenu.instance.listOfProfilesOnWaiting[2].GetComponent<Image>().sprite.name);
         play.Until(() => MainMenu.instance.LoaderAtWaiting.fillAmount < 0.99f);
         cid.Seat(3, 2);
         play.Until(() => InGame);
