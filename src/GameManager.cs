@@ -67,11 +67,11 @@ public class GameManager : MonoBehaviour
             }
             return;
         }
-        MainMenu menu = MainMenu.instance;
-        if (SceneManager.GetActiveScene().name != "Menu" || menu == null)
+        if (SceneManager.GetActiveScene().name != "Menu")
         {
             return;
         }
+        MainMenu menu = MainMenu.instance;
         if (MainMenu.isMaincontainerOpen) menu.OpenExitPopup();
         else if (MainMenu.isRulesPanelOPen) menu.CloseRules();
         else if (MainMenu.isRateUsOpen) menu.CloseRateUs();

@@ -112,19 +112,11 @@ public class OnlineTests
         }
         using Device creator = new Device(server, "phone-c");
         creator.Seat(2, 4, isPrivate: "1");
-        DateTimeWait(() => creator.Got("state"));
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => creator.Got("state"), 10000));
         using Play invited = new Play(link: "https://app-link.example/join/" + creator.Room(), device: "phone-e");
         invited.Frames(3.1f);
         invited.Until(() => InGame);
         Assert.Equal((2, 4), (GameManager.myTurn, BoardController.tokenCount));
-    }
-
-    static void DateTimeWait(System.Func<bool> condition)
-    {
-        System.DateTime end = System.DateTime.Now.AddSeconds(10);
-        while (!condition() && System.DateTime.Now < end)
-            System.Threading.Thread.Sleep(10);
-        Assert.True(condition());
     }
 
     [Fact]
