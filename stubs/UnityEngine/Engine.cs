@@ -97,7 +97,7 @@ namespace UnityEngine
         /// <summary>The Android back key, seen by Input.GetKeyDown(KeyCode.Escape) in the next frame.</summary>
         public static void PressBack() => backPressed = true;
 
-        /// <summary>Runs the action on the main thread at the start of the next frame.</summary>
+        /// <summary>Runs the action on the main thread in the next frame, after its Starts.</summary>
         internal static void Post(Action action) => mainThread.Enqueue(action);
 
         internal static void Keep(Object target)
@@ -132,6 +132,7 @@ namespace UnityEngine
                     component.destroyed = true;
             }
             objects.RemoveAll(o => o.destroyed);
+            waitingForAwake.RemoveAll(b => b.destroyed);
             coroutines.ForEach(c => c.done |= c.owner.destroyed);
         }
 
