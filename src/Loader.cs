@@ -45,13 +45,14 @@ public class Loader : MonoBehaviour
     {
         // Calls into the Android runtime through the Java bridge, so this runs only in an Android
         // build.
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
+        using AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
 
         string packageName = currentActivity.Call<string>("getPackageName");
         // Flag 0 asks for no extra package details. versionCode is the integer build number, not
         // the "V." string shown on screen.
-        return packageManager.Call<AndroidJavaObject>("getPackageInfo", packageName, 0).Get<int>("versionCode");
+        using AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", packageName, 0);
+        return packageInfo.Get<int>("versionCode");
     }
 }

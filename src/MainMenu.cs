@@ -221,6 +221,8 @@ public class MainMenu : MonoBehaviour
         }else if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             AndroidGoodiesMisc.ShowToast("No Network Connection!", AndroidGoodiesMisc.ToastLength.Short);
+            mainScreen.SetActive(true);
+            isMaincontainerOpen = true;
         }
         else
         {
@@ -581,8 +583,8 @@ public class MainMenu : MonoBehaviour
         MultiplayerHandler.instance.StopGetLink();
         isWaitingPanelOpen = false;
         waitingPanel.gameObject.SetActive(false);
-        // Closing the waiting panel always returns to the multiplayer panel, not to the main
-        // screen.
+        // Closing the waiting panel returns to the multiplayer panel, or to the main screen when
+        // there is no network.
         OnMultiplayer();
     }
 

@@ -90,8 +90,11 @@ public class OnlineTests
         using (Play play = new Play(device: "phone-d"))
         {
             Search(play, "Alice", 4, 4);
+            play.Until(() => GameManager.rommName != "");
+            play.Do("network off");
             play.Until(() => play.Output.Contains("[toast] No Opponent found, or server didn't respond. Try again!"));
             Assert.False(MainMenu.instance.waitingPanel.activeSelf);
+            Assert.True(MainMenu.instance.mainScreen.activeSelf);
         }
     }
 

@@ -82,7 +82,7 @@ namespace UnityEngine
     }
 
     /// <summary>Answers the Java calls that the splash makes, as an Android device would.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         readonly string kind;
         public AndroidJavaObject(string kind) { this.kind = kind; }
@@ -90,6 +90,8 @@ namespace UnityEngine
         public T GetStatic<T>(string field) => Answer<T>(kind + "." + field);
         public T Get<T>(string field) => Answer<T>(kind + "." + field);
         public T Call<T>(string method, params object[] args) => Answer<T>(kind + "." + method + "()");
+        // The stand-in holds no Java reference to release.
+        public void Dispose() { }
 
         static T Answer<T>(string what)
         {
