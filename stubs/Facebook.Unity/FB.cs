@@ -1,7 +1,6 @@
 // Stand-in for the Facebook SDK for Unity, a sign-in service that cannot be had here: a login
 // succeeds at once as a profile whose name is the LUDO_FB_NAME setting, and every picture is a
 // blank placeholder texture.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -46,7 +45,7 @@ namespace Facebook.Unity
             if (query.StartsWith("/me"))
             {
                 result.ResultDictionary["id"] = "fb-" + SystemInfo.deviceUniqueIdentifier;
-                result.ResultDictionary["name"] = Environment.GetEnvironmentVariable("LUDO_FB_NAME") is string name && name != "" ? name : "Facebook Player";
+                result.ResultDictionary["name"] = Settings.Get("LUDO_FB_NAME", "Facebook Player");
             }
             else if (query.EndsWith("/picture"))
                 result.Texture = new Texture2D(100, 100) { name = query };

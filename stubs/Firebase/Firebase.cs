@@ -31,15 +31,14 @@ namespace Firebase.RemoteConfig
         public static FirebaseRemoteConfig DefaultInstance { get; } = new FirebaseRemoteConfig();
         Dictionary<string, string> active = new Dictionary<string, string>();
 
-        static string FilePath => Environment.GetEnvironmentVariable("LUDO_REMOTE_CONFIG") is string path && path != ""
-            ? path : Path.Combine(AppContext.BaseDirectory, "remote-config.json");
+        static string FilePath => Settings.Get("LUDO_REMOTE_CONFIG", Path.Combine(AppContext.BaseDirectory, "remote-config.json"));
 
         /// <summary>Fails without a network, or when the remote values cannot be read.</summary>
         public Task FetchAndActivateAsync()
         {
             if (Application.internetReachability == NetworkReachability.NotReachable)
                 return Task.FromException(new IOException("no network"));
-            string port = Environment.GetEnvironmentVariable("LUDO_SERVER_PORT") is string set && set != "" ? set : "3000";
+            string port = Settings.Get("LUDO_SERVER_PORT", "3000");
             try
             {
                 string text = File.ReadAllText(FilePath).Replace("{LUDO_SERVER_PORT}", port);
