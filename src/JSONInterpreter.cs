@@ -42,7 +42,7 @@ public class JSONInterpreter : MonoBehaviour {
 		/// <summary>
 		/// The list is a reference, so struct copies of one player share the same token list.
 		/// </summary>
-		public List<StructStruct> token;
+		public List<TokenData> token;
 		public int live;
         public int IsFB;
         public string ProfileLink;
@@ -51,7 +51,7 @@ public class JSONInterpreter : MonoBehaviour {
 	/// One entry per piece. LocalMode sets id from 0 to tokenCount-1, and new pieces start with
 	/// IsDead true at Pos 0.
 	/// </summary>
-	public struct StructStruct{
+	public struct TokenData{
 		public bool IsWon;
 		public bool IsDead;
 		public int Pos;
@@ -175,55 +175,55 @@ public class JSONInterpreter : MonoBehaviour {
         JSONArray playerListProperty = temp["Players"].AsArray;
 
 		// Holds a second copy of the parsed players so playerList can be reordered in place below.
-		List<PlayerData> idTaken = new List<PlayerData> ();
+		List<PlayerData> parsedPlayers = new List<PlayerData> ();
 		playerList =new List<PlayerData> ();
 		for (int i=0;i<playerListProperty.Count;i++){
 			
 			PlayerData tempPlayerData = new PlayerData();
 			// Each player node is turned back into text and parsed again to get its own object.
-			JSONObject playerDataDecoded1 = JSON.Parse(playerListProperty[i].ToString()).AsObject;
+			JSONObject playerDataDecoded = JSON.Parse(playerListProperty[i].ToString()).AsObject;
 
 
-			tempPlayerData.hasLeft = playerDataDecoded1["HasLeft"].AsBool;
+			tempPlayerData.hasLeft = playerDataDecoded["HasLeft"].AsBool;
 
-			tempPlayerData.isWon = playerDataDecoded1["IsWon"].AsBool;
-			tempPlayerData.name = playerDataDecoded1["Name"].Value.ToString();
-			tempPlayerData.isComputerPlayer = playerDataDecoded1["IsComputerPlayer"].AsBool;
-			tempPlayerData.rank = playerDataDecoded1["Rank"].AsInt;
-			tempPlayerData.muTurn = playerDataDecoded1["MyTurn"].AsInt;
+			tempPlayerData.isWon = playerDataDecoded["IsWon"].AsBool;
+			tempPlayerData.name = playerDataDecoded["Name"].Value.ToString();
+			tempPlayerData.isComputerPlayer = playerDataDecoded["IsComputerPlayer"].AsBool;
+			tempPlayerData.rank = playerDataDecoded["Rank"].AsInt;
+			tempPlayerData.muTurn = playerDataDecoded["MyTurn"].AsInt;
 
 
-			tempPlayerData.live = playerDataDecoded1["Live"].AsInt;
-			tempPlayerData.uid = playerDataDecoded1["Uid"].Value.ToString();
-			tempPlayerData.IsFB = playerDataDecoded1["IsFB"].AsInt;
-			tempPlayerData.ProfileLink = playerDataDecoded1["ProfileLink"].Value.ToString();
+			tempPlayerData.live = playerDataDecoded["Live"].AsInt;
+			tempPlayerData.uid = playerDataDecoded["Uid"].Value.ToString();
+			tempPlayerData.IsFB = playerDataDecoded["IsFB"].AsInt;
+			tempPlayerData.ProfileLink = playerDataDecoded["ProfileLink"].Value.ToString();
 
-			tempPlayerData.token = new List<StructStruct> ();
-			JSONArray tokenProperty = playerDataDecoded1["Token"].AsArray;
+			tempPlayerData.token = new List<TokenData> ();
+			JSONArray tokenProperty = playerDataDecoded["Token"].AsArray;
 			for (int j=0;j<tokenProperty.Count;j++){
 
 
 				JSONObject tokenPropertyDecoded = JSON.Parse(tokenProperty[j].ToString()).AsObject;
 
 
-				var  myStruct =new StructStruct();
-				myStruct.IsDead = tokenPropertyDecoded["Isdead"].AsBool;
-				myStruct.IsWon= tokenPropertyDecoded["IsWin"].AsBool;
-				myStruct.GlobalPos = tokenPropertyDecoded["GlobalPos"].AsInt;
-				myStruct.Pos = tokenPropertyDecoded["Pos"].AsInt;
-				myStruct.id = tokenPropertyDecoded["Id"].AsInt;
+				var  tokenData =new TokenData();
+				tokenData.IsDead = tokenPropertyDecoded["Isdead"].AsBool;
+				tokenData.IsWon= tokenPropertyDecoded["IsWin"].AsBool;
+				tokenData.GlobalPos = tokenPropertyDecoded["GlobalPos"].AsInt;
+				tokenData.Pos = tokenPropertyDecoded["Pos"].AsInt;
+				tokenData.id = tokenPropertyDecoded["Id"].AsInt;
 
-				tempPlayerData.token.Add(myStruct);
+				tempPlayerData.token.Add(tokenData);
 
 			}
 			playerList.Add(tempPlayerData);
-			idTaken.Add (tempPlayerData);
+			parsedPlayers.Add (tempPlayerData);
 		}
 		// Puts each player at index MyTurn - 1. For example, players read in MyTurn order 2, 1 end
 		// up stored as 1, 2. MyTurn values must be distinct and lie in 1..count. A value of 0 or
 		// above the count throws ArgumentOutOfRangeException. A duplicate overwrites one slot, so
 		// another player stays in the list twice.
-		foreach (PlayerData item in idTaken) {
+		foreach (PlayerData item in parsedPlayers) {
 			playerList[item.muTurn-1]=item;
 		}
 	}
@@ -300,7 +300,7 @@ public class JSONInterpreter : MonoBehaviour {
         rootNode.Add("Key", "");
 
         rootNode.Add("Seconds", "0");
-        JSONArray playerListProperty2 = new JSONArray();
+        JSONArray playerListProperty = new JSONArray();
 
 		// playerList must hold at least totalPlayer entries, or the indexer throws.
 		for (int i = 0; i < totalPlayer; i++) {
@@ -336,10 +336,10 @@ public class JSONInterpreter : MonoBehaviour {
 
 			}
 			playerData.Add ("Token", tokenProperty);
-            playerListProperty2.Add (playerData);
+            playerListProperty.Add (playerData);
 
 		}
-		rootNode.Add ("Players", playerListProperty2);
+		rootNode.Add ("Players", playerListProperty);
 
 		return rootNode.ToString ();
 	}

@@ -113,15 +113,14 @@ public class LocalMode : MonoBehaviour
         // 1.
         JSONInterpreter.PlayerData pdata = new JSONInterpreter.PlayerData();
         pdata.muTurn = 1;
-        pdata.token = new List<JSONInterpreter.StructStruct>();
+        pdata.token = new List<JSONInterpreter.TokenData>();
         pdata.uid = "1";
         pdata.ProfileLink = "na";
-        pdata.ProfileLink = "na";
-        JSONInterpreter.StructStruct sdata;
+        JSONInterpreter.TokenData sdata;
         // Every piece starts dead at position 0. With tokenCount 4, the ids are 0 to 3.
         for (int i=0;i<JSONInterpreter.tokenCount;i++)
         {
-            sdata = new JSONInterpreter.StructStruct();
+            sdata = new JSONInterpreter.TokenData();
             sdata.IsDead = true;
             sdata.Pos = 0;
             sdata.IsWon = false;
@@ -145,12 +144,12 @@ public class LocalMode : MonoBehaviour
       
          pdata = new JSONInterpreter.PlayerData();
         pdata.muTurn = 2;
-        pdata.token = new List<JSONInterpreter.StructStruct>();
+        pdata.token = new List<JSONInterpreter.TokenData>();
         pdata.uid = "2";
         pdata.ProfileLink = "na";
         for (int i = 0; i < JSONInterpreter.tokenCount; i++)
         {
-            sdata = new JSONInterpreter.StructStruct();
+            sdata = new JSONInterpreter.TokenData();
             sdata.IsDead = true;
             sdata.Pos = 0;
             sdata.id = i;
@@ -180,12 +179,12 @@ public class LocalMode : MonoBehaviour
         {
             pdata = new JSONInterpreter.PlayerData();
             pdata.muTurn = 3;
-            pdata.token = new List<JSONInterpreter.StructStruct>();
+            pdata.token = new List<JSONInterpreter.TokenData>();
             pdata.uid = "3";
             pdata.ProfileLink = "na";
             for (int i = 0; i < JSONInterpreter.tokenCount; i++)
             {
-                sdata = new JSONInterpreter.StructStruct();
+                sdata = new JSONInterpreter.TokenData();
                 sdata.IsDead = true;
                 sdata.Pos = 0;
                 sdata.id = i;
@@ -214,12 +213,12 @@ public class LocalMode : MonoBehaviour
         {
             pdata = new JSONInterpreter.PlayerData();
             pdata.muTurn = 4;
-            pdata.token = new List<JSONInterpreter.StructStruct>();
+            pdata.token = new List<JSONInterpreter.TokenData>();
             pdata.uid = "4";
             pdata.ProfileLink = "na";
             for (int i = 0; i < JSONInterpreter.tokenCount; i++)
             {
-                sdata = new JSONInterpreter.StructStruct();
+                sdata = new JSONInterpreter.TokenData();
                 sdata.IsDead = true;
                 sdata.Pos = 0;
                 sdata.id = i;

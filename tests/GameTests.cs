@@ -208,7 +208,7 @@ public class GameTests
         string written = JSONInterpreter.SerializeGameplayJSONWithVars();
         JSONInterpreter.DeserializeGameplayJSON(written);
         Assert.Equal(written, JSONInterpreter.SerializeGameplayJSONWithVars());
-        JSONInterpreter.StructStruct home = JSONInterpreter.playerList[0].token[0], yard = JSONInterpreter.playerList[0].token[1];
+        JSONInterpreter.TokenData home = JSONInterpreter.playerList[0].token[0], yard = JSONInterpreter.playerList[0].token[1];
         Assert.True(home.IsWon && !home.IsDead && yard.IsDead && !yard.IsWon);
         Assert.True(JSONInterpreter.playerList[1].isWon);
         Assert.Equal((2, 2, 12), (JSONInterpreter.currentTurn, JSONInterpreter.playerList[1].muTurn, JSONInterpreter.playerList[1].token[0].Pos));
