@@ -81,29 +81,29 @@ public class JSONInterpreter : MonoBehaviour {
 		if(string.IsNullOrEmpty(text)) return;
 		JSONObject temp = JSON.Parse(text).AsObject;
 
-		if (string.IsNullOrEmpty(temp["TotalPlayer"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["TotalPlayer"].Value))
 		{
 			totalPlayer=1;
 		}
 		else
 		{totalPlayer = temp["TotalPlayer"].AsInt;
 }
-        if (string.IsNullOrEmpty(temp["Key"].Value.ToString()))
+        if (string.IsNullOrEmpty(temp["Key"].Value))
         {
             key = "";
         }
         else
         {
-            key = temp["Key"].Value.ToString();
+            key = temp["Key"].Value;
         }
-        if (string.IsNullOrEmpty(temp["CurrentTurn"].Value.ToString()))
+        if (string.IsNullOrEmpty(temp["CurrentTurn"].Value))
 		{
 			currentTurn = 1;
 		}
 		else
 		{currentTurn= temp["CurrentTurn"].AsInt;
 		}
-		if (string.IsNullOrEmpty(temp["PlayerWinCount"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["PlayerWinCount"].Value))
 		{
 			playerWinCount = 0;
 		}
@@ -128,28 +128,28 @@ public class JSONInterpreter : MonoBehaviour {
 			TotalWaitingTime = temp["TotalWaitingTime"].AsInt;
 			SecondsForWaiting = temp["SecondsForWaiting"].AsInt;
 		}
-        if (string.IsNullOrEmpty(temp["PlayerLeftCount"].Value.ToString()))
+        if (string.IsNullOrEmpty(temp["PlayerLeftCount"].Value))
 		{
 			playerLeftCount = 0;
 		}
 		else
 		{playerLeftCount = temp["PlayerLeftCount"].AsInt;
 		}
-		if (string.IsNullOrEmpty(temp["DiceValue"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["DiceValue"].Value))
 		{
 			diceValue = 1;
 		}
 		else
 		{diceValue = temp["DiceValue"].AsInt;
 		}
-		if (string.IsNullOrEmpty(temp["TokenCount"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["TokenCount"].Value))
 		{
 			tokenCount = 1;
 		}
 		else
 		{tokenCount = temp["TokenCount"].AsInt;
 		}
-		if (string.IsNullOrEmpty(temp["IsOnline"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["IsOnline"].Value))
 		{
 			IsOnline = false;
 		}
@@ -157,14 +157,14 @@ public class JSONInterpreter : MonoBehaviour {
 		{IsOnline = temp["IsOnline"].AsBool;
 		}
 		
-		if (string.IsNullOrEmpty(temp["GameState"].Value.ToString()))
+		if (string.IsNullOrEmpty(temp["GameState"].Value))
 		{
 			gameState = "";
 		}
 		else
-		{gameState= temp["GameState"].Value.ToString();
+		{gameState= temp["GameState"].Value;
 		}
-        if (string.IsNullOrEmpty(temp["Seconds"].Value.ToString()))
+        if (string.IsNullOrEmpty(temp["Seconds"].Value))
         {
             seconds = 0;
         }
@@ -180,30 +180,29 @@ public class JSONInterpreter : MonoBehaviour {
 		for (int i=0;i<playerListProperty.Count;i++){
 			
 			PlayerData tempPlayerData = new PlayerData();
-			// Each player node is turned back into text and parsed again to get its own object.
-			JSONObject playerDataDecoded = JSON.Parse(playerListProperty[i].ToString()).AsObject;
+			JSONObject playerDataDecoded = playerListProperty[i].AsObject;
 
 
 			tempPlayerData.hasLeft = playerDataDecoded["HasLeft"].AsBool;
 
 			tempPlayerData.isWon = playerDataDecoded["IsWon"].AsBool;
-			tempPlayerData.name = playerDataDecoded["Name"].Value.ToString();
+			tempPlayerData.name = playerDataDecoded["Name"].Value;
 			tempPlayerData.isComputerPlayer = playerDataDecoded["IsComputerPlayer"].AsBool;
 			tempPlayerData.rank = playerDataDecoded["Rank"].AsInt;
 			tempPlayerData.muTurn = playerDataDecoded["MyTurn"].AsInt;
 
 
 			tempPlayerData.live = playerDataDecoded["Live"].AsInt;
-			tempPlayerData.uid = playerDataDecoded["Uid"].Value.ToString();
+			tempPlayerData.uid = playerDataDecoded["Uid"].Value;
 			tempPlayerData.IsFB = playerDataDecoded["IsFB"].AsInt;
-			tempPlayerData.ProfileLink = playerDataDecoded["ProfileLink"].Value.ToString();
+			tempPlayerData.ProfileLink = playerDataDecoded["ProfileLink"].Value;
 
 			tempPlayerData.token = new List<TokenData> ();
 			JSONArray tokenProperty = playerDataDecoded["Token"].AsArray;
 			for (int j=0;j<tokenProperty.Count;j++){
 
 
-				JSONObject tokenPropertyDecoded = JSON.Parse(tokenProperty[j].ToString()).AsObject;
+				JSONObject tokenPropertyDecoded = tokenProperty[j].AsObject;
 
 
 				var  tokenData =new TokenData();
@@ -258,11 +257,11 @@ public class JSONInterpreter : MonoBehaviour {
 			playerData.Add ("IsWon", BoardController.playerList [i].isWon.ToString () );
 			playerData.Add ("IsComputerPlayer",BoardController.playerList [i].isComputerPlayer.ToString () );
 			playerData.Add ("Rank",BoardController.playerList [i].rank.ToString () );
-			playerData.Add ("Name",BoardController.playerList [i].name.ToString () );
+			playerData.Add ("Name",BoardController.playerList [i].name );
 			playerData.Add ("MyTurn",BoardController.playerList [i].myTurn.ToString () );
-			playerData.Add ("Uid",BoardController.playerList [i].uid.ToString () );
+			playerData.Add ("Uid",BoardController.playerList [i].uid );
 			playerData.Add ("IsFB",BoardController.playerList [i].IsFB.ToString () );
-			playerData.Add ("ProfileLink",BoardController.playerList [i].ProfileLink.ToString () );
+			playerData.Add ("ProfileLink",BoardController.playerList [i].ProfileLink );
 
 			// Live is always written as "0", whatever the player's current value.
 			playerData.Add ("Live", "0" );
@@ -294,7 +293,7 @@ public class JSONInterpreter : MonoBehaviour {
 		rootNode.Add("DiceValue", diceValue.ToString() );
 		rootNode.Add("TokenCount", tokenCount.ToString() );
 		rootNode.Add("IsOnline", IsOnline.ToString() );
-		rootNode.Add("GameState", gameState.ToString() );
+		rootNode.Add("GameState", gameState );
 		rootNode.Add("PlayerWinCount", playerWinCount.ToString() );
 		rootNode.Add("PlayerLeftCount", playerLeftCount.ToString() );
         rootNode.Add("Key", "");
@@ -309,16 +308,16 @@ public class JSONInterpreter : MonoBehaviour {
 
 
 			playerData.Add ("IsFB",playerList [i].IsFB.ToString ());
-			playerData.Add ("ProfileLink",playerList [i].ProfileLink.ToString () );
+			playerData.Add ("ProfileLink",playerList [i].ProfileLink );
 
 
 			playerData.Add ("HasLeft", playerList [i].hasLeft.ToString () );
 			playerData.Add ("IsWon", playerList [i].isWon.ToString () );
 			playerData.Add ("IsComputerPlayer",playerList [i].isComputerPlayer.ToString () );
 			playerData.Add ("Rank",playerList [i].rank.ToString () );
-			playerData.Add ("Name",playerList [i].name.ToString () );
+			playerData.Add ("Name",playerList [i].name );
 			playerData.Add ("MyTurn",playerList [i].muTurn.ToString () );
-			playerData.Add ("Uid",playerList [i].uid.ToString () );
+			playerData.Add ("Uid",playerList [i].uid );
 			playerData.Add ("Live", "0" );
 
 			JSONArray tokenProperty = new JSONArray ();

@@ -439,7 +439,7 @@ public class MainMenu : MonoBehaviour
     {
         // The fill starts at the share of GameManager.TotalWaitingTime still left; for example, 15
         // seconds left of 30 gives a fill of 0.5.
-        LoaderAtWaiting.GetComponent<Image>().fillAmount = (float)seconds/ (float)GameManager.TotalWaitingTime;
+        LoaderAtWaiting.GetComponent<Image>().fillAmount = (float)seconds/ GameManager.TotalWaitingTime;
         // The per-frame step is taken from the first frame's deltaTime and reused on every later
         // frame, so the drain speed depends on the frame rate at the time this starts.
         float rate = ((LoaderAtWaiting.GetComponent<Image>().fillAmount * Time.deltaTime))/seconds;

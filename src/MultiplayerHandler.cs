@@ -164,15 +164,15 @@ public class MultiplayerHandler : MonoBehaviour
     /// </summary>
     void OnFirstResponse(SocketIOEvent ev) {
         JSONObject msg =new  JSONObject();
-        msg.Add("did", SystemInfo.deviceUniqueIdentifier.ToString());
+        msg.Add("did", SystemInfo.deviceUniqueIdentifier);
         msg.Add("totalPlayer", totalPlayerdemanded.ToString());
         msg.Add("tokenCount",tokenCountDemanded.ToString());
-        if (string.IsNullOrEmpty(GameManager.playerName.ToString()))
+        if (string.IsNullOrEmpty(GameManager.playerName))
         {
             // Range(0, 1000) on ints excludes the top, so guests get Guest_0 to Guest_999.
             GameManager.playerName = "Guest_" + Random.Range(0, 1000).ToString();
         }
-        msg.Add("name", GameManager.playerName.ToString());
+        msg.Add("name", GameManager.playerName);
         if (Facebook.Unity.FB.IsLoggedIn)
         {
             msg.Add("IsFB", "1");
@@ -229,14 +229,14 @@ public class MultiplayerHandler : MonoBehaviour
     public void StartTheGame(int resume)
     {
         JSONObject msg = new JSONObject();
-        msg.Add("did", SystemInfo.deviceUniqueIdentifier.ToString());
+        msg.Add("did", SystemInfo.deviceUniqueIdentifier);
         msg.Add("totalPlayer", totalPlayerdemanded.ToString());
         msg.Add("tokenCount", tokenCountDemanded.ToString());
-        if (string.IsNullOrEmpty(GameManager.playerName.ToString()))
+        if (string.IsNullOrEmpty(GameManager.playerName))
         {
             GameManager.playerName = "Guest_" + Random.Range(0, 1000).ToString();
         }
-        msg.Add("name", GameManager.playerName.ToString());
+        msg.Add("name", GameManager.playerName);
 
         if (GameManager.isPrivateRoom)
         {
@@ -468,8 +468,7 @@ public class MultiplayerHandler : MonoBehaviour
     void OnDie(SocketIOEvent ev) {
 
        
-        JSONObject j = new JSONObject();
-        j = JSON.Parse(ev.Data[0].ToString()).AsObject;
+        JSONObject j = JSON.Parse(ev.Data[0].ToString()).AsObject;
         // Rolls arriving outside the Ready state are dropped, not queued.
         if (BoardController.currentState == BoardController.gameState.Ready)
         {
@@ -480,15 +479,13 @@ public class MultiplayerHandler : MonoBehaviour
     }
     void onLeave(SocketIOEvent ev) {
 
-        JSONObject j = new JSONObject();
-        j = JSON.Parse(ev.Data[0].ToString()).AsObject;
+        JSONObject j = JSON.Parse(ev.Data[0].ToString()).AsObject;
         BoardController.instance.LeaveGame(j["player"].AsInt);
 
     }
 
     void Ontoken(SocketIOEvent ev) {
-        JSONObject j = new JSONObject();
-        j = JSON.Parse(ev.Data[0].ToString()).AsObject;
+        JSONObject j = JSON.Parse(ev.Data[0].ToString()).AsObject;
         // Applied before the state check, so it changes even when the move itself is ignored.
         BoardController.shouldSendOnlineData = j["shouldSendOnlineData"].AsBool;
         if (BoardController.currentState == BoardController.gameState.DiceRolled ||
@@ -520,7 +517,7 @@ public class MultiplayerHandler : MonoBehaviour
         }
 
         JSONObject msg = new JSONObject();
-        msg.Add("key", key.ToString());
+        msg.Add("key", key);
         msg.Add("PlayerID", playerID.ToString());
         socket.Emit("leave", msg.ToString());
 
@@ -542,7 +539,7 @@ public class MultiplayerHandler : MonoBehaviour
             return;
         }
         JSONObject msg = new JSONObject();
-        msg.Add("key", key.ToString());
+        msg.Add("key", key);
         msg.Add("PlayerID", playerID.ToString());
         msg.Add("die", dieVal.ToString());
         socket.Emit("die", msg.ToString());
@@ -564,7 +561,7 @@ public class MultiplayerHandler : MonoBehaviour
         
 
         JSONObject msg = new JSONObject();
-        msg.Add("key", key.ToString());
+        msg.Add("key", key);
 
         msg.Add("PlayerID", playerid.ToString());
         msg.Add("id", id.ToString());

@@ -117,7 +117,7 @@ public class MultiplayerPANEL : MonoBehaviour {
     public void OnNameChange()
     {
         GameManager.playerName = nameText.text;
-        if (nameText.text.ToString().Length >3 )
+        if (nameText.text.Length >3 )
         {
             searchButton.interactable = true;
             causionText.gameObject.SetActive(false);
