@@ -18,7 +18,7 @@ public class MultiplayerHandler : MonoBehaviour
     public static  int tokenCountDemanded;
     public static  bool shouldRecconect;
     public static  bool reconnecting;
-    Coroutine fetchComplete;
+    Coroutine getLinkCoroutine;
 
     private void Awake()
     {
@@ -45,7 +45,7 @@ public class MultiplayerHandler : MonoBehaviour
         {
             FireBaseManager.instance.FetchMultiplayerLink(noOfPlayers, tokenCount);
             // The handle is kept so StopGetLink can cancel the wait if the player backs out.
-            fetchComplete = StartCoroutine(GetLink(noOfPlayers, tokenCount));
+            getLinkCoroutine = StartCoroutine(GetLink(noOfPlayers, tokenCount));
         }
         else
         {
@@ -66,9 +66,9 @@ public class MultiplayerHandler : MonoBehaviour
 
     public void StopGetLink()
     {
-        if (fetchComplete != null)
+        if (getLinkCoroutine != null)
         {
-            StopCoroutine(fetchComplete);
+            StopCoroutine(getLinkCoroutine);
         }
     }
 
